@@ -56,6 +56,7 @@ public class AnalyticsManager : MonoBehaviour
 
     // Tracking lists
     private List<Button> managedButtons = new List<Button>();
+    private Dictionary<Button, UnityEngine.Events.UnityAction> buttonListeners = new Dictionary<Button, UnityEngine.Events.UnityAction>();
     /// <summary>
     /// Membership in these lists stops a repeated discovery pass from adding a second listener to
     /// the same element.
@@ -326,7 +327,7 @@ public class AnalyticsManager : MonoBehaviour
         if (button == null || managedButtons.Contains(button)) return;
         
         // interactable is read when the click happens, not when the listener is attached.
-        button.onClick.AddListener(() => 
+        button.onClick.AddListener(buttonListeners[button] = () => 
             TrackUIInteraction(
                 button.gameObject.name, 
                 "button", 
@@ -430,8 +431,8 @@ public class AnalyticsManager : MonoBehaviour
     {
         if (button != null)
         {
-            // Note: We can't remove specific listeners without storing references
-            // This just removes from tracking list
+            if (buttonListeners.Remove(button, out var listener))
+                button.onClick.RemoveListener(listener);
             managedButtons.Remove(button);
         }
     }
