@@ -75,7 +75,7 @@ namespace TMPro
                 this.text = text;
             }
 
-            public string text { get; set; }
+            public string text { get; }
         }
     }
 }
